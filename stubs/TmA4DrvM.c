@@ -113,7 +113,10 @@ static void close_files(void)
 {
     for (int c = 0; c < CHANNELS; c++)
         if (card.ch[c].rec)
+        {
             fclose(card.ch[c].rec);
+            card.ch[c].rec = NULL;
+        }
 }
 
 static void open_card(void)

@@ -235,6 +235,10 @@ namespace testm2
 
             Assert.Equal(0, PhoneRing.TV_StartRecordFile(0, Path.Combine(dir, "no", "such.pcm"), 0, 0));
             Assert.NotEqual(0, PhoneRing.TV_GetLastError());
+            Assert.NotEqual(0, PhoneRing.TV_StartRecordFile(0, recorded, 0, 0));
+            PhoneRing.TV_Disable();
+            Assert.Equal(4, PhoneRing.TV_Initialize());
+            Assert.Equal(0, PhoneRing.TV_StopRecordFile(0, 0, false));
             Directory.Delete(dir, true);
         }
 
