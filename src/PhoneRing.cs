@@ -366,7 +366,7 @@ namespace testm2
         /// <param name="nBufLen"></param>
         /// <returns>非0表示没有拨号信号</returns>
         [DllImport("TmA4DrvM.dll")]
-        public static extern int VS_GetSigFreq(string ProcessBuf, int nBufLen);
+        public static extern int VS_GetSigFreq(System.Text.StringBuilder ProcessBuf, int nBufLen);
 
         /// <summary>
         /// 设置能判断的拨号头的最大最小码
@@ -463,7 +463,7 @@ namespace testm2
         /// <param name="nPcState">0x83挂机，0xC3摘机</param>
         /// <returns>true成功</returns>
         [DllImport("TmA4DrvM.dll")]
-        public static extern bool TV_GetPcState();
+        public static extern bool TV_GetPcState(out int nPcState);
 
         /// <summary>
         /// 判断分机通话状态,此函数无效，请用自定义的查询函数
@@ -512,7 +512,7 @@ namespace testm2
         /// <param name="serial">序列号字符串</param>
         /// <returns>成功返回为bTRUE</returns>
         [DllImport("TmA4DrvM.dll")]
-        public static extern bool TV_GetSerial(string serial);
+        public static extern bool TV_GetSerial(System.Text.StringBuilder serial);
 
         /// <summary>
         /// 返回在线程中未被弹出的编号
@@ -586,7 +586,7 @@ namespace testm2
         /// <param name="iLen">0获取文件名称长度 1获取路径长度</param>
         /// <returns>读取的状态 0未知错误</returns>
         [DllImport("TmA4DrvM.dll")]
-        public static extern long TV_GetSoundRecordFilePath(string pOutBuf, int iLen);
+        public static extern int TV_GetSoundRecordFilePath(System.Text.StringBuilder pOutBuf, int iLen);
 
         /// <summary>
         /// 判断是否已经插入SMirC.dll 进行软件Mic或Spk数据传输.

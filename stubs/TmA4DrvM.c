@@ -11,6 +11,7 @@
  * VS_GetSigFreq non-zero.
  */
 #include <ctype.h>
+#include <limits.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -63,7 +64,7 @@ static struct
     double dtmf[4];
     int sigfreq[8][2];
     int volume[8];
-    long recname, recfolder;
+    char recpath[PATH_MAX];     /* the full name of the last recording */
     int dtmfspeed, dtmflevel, dialvol, busynum, silelength, offhooktype, telspeed, teltype;
 } card;
 
@@ -236,9 +237,16 @@ int TV_GetInitState(int iDeviceID)
     return card.open;
 }
 
-int TV_GetPcState(void)
+/* The card's PC state: 0xC3 when a channel is off-hook, else 0x83. */
+int TV_GetPcState(int *nPcState)
 {
-    return opened();
+    if (!opened())
+        return 0;
+    *nPcState = 0x83;
+    for (int c = 0; c < CHANNELS; c++)
+        if (card.ch[c].offhook)
+            *nPcState = 0xC3;
+    return 1;
 }
 
 int TV_GetDeviceNum(void)
@@ -251,11 +259,17 @@ int TV_GetChannels(void)
     return opened() ? CHANNELS : 0;
 }
 
-/* The card is the only device, so the argument (a device number, or a serial buffer for the
-   binding's other overload) is not read. */
-int TV_GetSerial(const void *device_or_serial)
+/* The binding calls this with a device number, and gets the serial back, or with a buffer of at
+   least 9 bytes, which gets the serial as hex text, and gets TRUE back. A value below 0x10000 is
+   taken for a device number, as no buffer lies there. The card is the only device. */
+int TV_GetSerial(intptr_t device_or_serial)
 {
-    return opened() ? SERIAL : 0;
+    if (!opened())
+        return 0;
+    if ((uintptr_t)device_or_serial < 0x10000)
+        return SERIAL;
+    sprintf((char *)device_or_serial, "%X", SERIAL);
+    return 1;
 }
 
 int Tma4drv_DLL_Version(const char *code)
@@ -471,14 +485,19 @@ int VS_SetSigFreq(int freq, int freq1, int ID)
     return 1;
 }
 
-/* 0 is a dial signal: some frequency pair is set and a channel hears a dial tone. */
-int VS_GetSigFreq(const char *ProcessBuf, int nBufLen)
+/* 0 is a dial signal: some frequency pair is set and a channel hears a dial tone. The first set
+   pair's ID goes into ProcessBuf as text, cut to nBufLen bytes with its NUL. */
+int VS_GetSigFreq(char *ProcessBuf, int nBufLen)
 {
     if (!TV_CheckDialSignal())
         return 1;
     for (int i = 0; i < 8; i++)
         if (card.sigfreq[i][0] || card.sigfreq[i][1])
+        {
+            if (nBufLen > 0)
+                snprintf(ProcessBuf, (size_t)nBufLen, "%d", i);
             return 0;
+        }
     return 1;
 }
 
@@ -552,7 +571,6 @@ int TV_CloseDoPlay(short iChannel)
 int TV_StartRecordFile(short iChannel, const char *fname, int seek, int num)
 {
     Channel *p = channel(iChannel);
-    char *full, *slash;
     if (!p)
         return 0;
     if (p->rec)
@@ -564,13 +582,8 @@ int TV_StartRecordFile(short iChannel, const char *fname, int seek, int num)
     fseek(p->rec, seek, SEEK_SET);
     p->recorded = 0;
     p->reclimit = num;
-    if ((full = realpath(fname, NULL)))
-    {
-        slash = strrchr(full, '/');
-        card.recname = (long)strlen(slash + 1);
-        card.recfolder = slash - full;
-        free(full);
-    }
+    if (!realpath(fname, card.recpath))
+        card.recpath[0] = '\0';
     return 1;
 }
 
@@ -587,14 +600,20 @@ int TV_StopRecordFile(short iChannel, int nDevID, int bClearBusy)
     return 1;
 }
 
-/* The last recording's file name length (iLen 0) or folder path length (iLen 1); 0 before any. */
-int64_t TV_GetSoundRecordFilePath(const char *pOutBuf, int iLen)
+/* When pOutBuf holds the last recording's file name, writes its full name there (the buffer holds
+   MAX_PATH, 260 bytes, as on Windows) and returns the length of the file name (iLen 0) or of its
+   folder's path (iLen 1). */
+int TV_GetSoundRecordFilePath(char *pOutBuf, int iLen)
 {
+    char *slash = strrchr(card.recpath, '/');
     if (!opened())
         return 0;
     if (iLen != 0 && iLen != 1)
         return fail(ERR_ARG);
-    return iLen ? card.recfolder : card.recname;
+    if (!slash || !pOutBuf || strcmp(pOutBuf, slash + 1) != 0 || strlen(card.recpath) >= 260)
+        return fail(ERR_FILE);
+    strcpy(pOutBuf, card.recpath);
+    return iLen ? (int)(slash - card.recpath) : (int)strlen(slash + 1);
 }
 
 void TV_SetSileLength(int nSileLength)

@@ -38,11 +38,14 @@ namespace testm2
             PhoneRing.TV_EnableCryptOfSerial(false);
             PhoneRing.TV_EnableSoftWare(true);
             Assert.True(PhoneRing.TV_GetInitState(0));
-            Assert.True(PhoneRing.TV_GetPcState());
+            Assert.True(PhoneRing.TV_GetPcState(out _));
             Assert.Equal(1, PhoneRing.TV_GetDeviceNum());
             Assert.Equal(4, PhoneRing.TV_GetChannels());
-            Assert.NotEqual(0, PhoneRing.TV_GetSerial(0));
-            Assert.True(PhoneRing.TV_GetSerial(""));
+            int serial = PhoneRing.TV_GetSerial(0);
+            Assert.NotEqual(0, serial);
+            var text = new StringBuilder(16);
+            Assert.True(PhoneRing.TV_GetSerial(text));
+            Assert.Equal(serial.ToString("X"), text.ToString());
             Assert.NotEqual(0, PhoneRing.Tma4drv_DLL_Version(""));
             PhoneRing.TV_OffHookCtrl(0);
             Assert.False(PhoneRing.TV_ReInit());
@@ -51,7 +54,7 @@ namespace testm2
 
             PhoneRing.TV_Disable();
             Assert.False(PhoneRing.TV_GetInitState(0));
-            Assert.False(PhoneRing.TV_GetPcState());
+            Assert.False(PhoneRing.TV_GetPcState(out _));
             Assert.Equal(0, PhoneRing.TV_GetDeviceNum());
             Assert.Equal(0, PhoneRing.TV_GetChannels());
             Assert.Equal(0, PhoneRing.TV_GetSerial(0));
@@ -93,8 +96,12 @@ namespace testm2
         public void ChannelsCallAnswerAndHangUp()
         {
             PhoneRing.TV_SetOffHookType(true);
+            PhoneRing.TV_GetPcState(out int pcState);
+            Assert.Equal(0x83, pcState);
             PhoneRing.TV_OffHookCtrl(0);
             Assert.Equal(1, PhoneRing.TV_OffHookDetect(0));
+            PhoneRing.TV_GetPcState(out pcState);
+            Assert.Equal(0xC3, pcState);
             PhoneRing.TV_StartDialEx(0, "1", false, true);
             Assert.Equal(1, PhoneRing.TV_RingDetect(1));
             Assert.Equal(PhoneRing.TEvent_Ring, Next(1, out var ring));
@@ -175,12 +182,14 @@ namespace testm2
             Assert.Equal(0.0, PhoneRing.TV_SetDTMFParam(1, 0, 0, 1));
             PhoneRing.TV_SetCheckDTMFLevel(1);
             PhoneRing.TV_OffHookCtrl(0);
-            Assert.NotEqual(0, PhoneRing.VS_GetSigFreq("", 0));
+            var head = new StringBuilder(8);
+            Assert.NotEqual(0, PhoneRing.VS_GetSigFreq(head, head.Capacity));
             Assert.False(PhoneRing.VS_SetSigFreq(350, 440, 8));
             Assert.True(PhoneRing.VS_SetSigFreq(350, 440, 7));
-            Assert.Equal(0, PhoneRing.VS_GetSigFreq("", 0));
+            Assert.Equal(0, PhoneRing.VS_GetSigFreq(head, head.Capacity));
+            Assert.Equal("7", head.ToString());
             PhoneRing.TV_HangUpCtrl(0);
-            Assert.NotEqual(0, PhoneRing.VS_GetSigFreq("", 0));
+            Assert.NotEqual(0, PhoneRing.VS_GetSigFreq(head, head.Capacity));
         }
 
         [Fact]
@@ -219,7 +228,8 @@ namespace testm2
             byte[] sound = Enumerable.Range(0, 100).Select(i => (byte)i).ToArray();
             File.WriteAllBytes(played, sound);
             PhoneRing.TV_SetSileLength(15);
-            Assert.Equal(0L, PhoneRing.TV_GetSoundRecordFilePath("", 0));
+            var name = new StringBuilder("out.pcm", 260);
+            Assert.Equal(0, PhoneRing.TV_GetSoundRecordFilePath(name, 0));
             Assert.Equal(0, PhoneRing.TV_StopRecordFile(0, 0, false));
 
             Assert.NotEqual(0, PhoneRing.TV_StartRecordFile(0, recorded, 0, 30));
@@ -230,8 +240,10 @@ namespace testm2
             Assert.Equal(PhoneRing.TEvent_PlayEnd, Next(0, out ee));
             Assert.Equal(30, ee.Data.Result);
             Assert.Equal(sound.Take(30), File.ReadAllBytes(recorded));
-            Assert.Equal(7L, PhoneRing.TV_GetSoundRecordFilePath("", 0));
-            Assert.Equal((long)dir.TrimEnd('/').Length, PhoneRing.TV_GetSoundRecordFilePath("", 1));
+            Assert.Equal(7, PhoneRing.TV_GetSoundRecordFilePath(name, 0));
+            Assert.Equal(recorded, name.ToString());
+            Assert.Equal(dir.TrimEnd('/').Length, PhoneRing.TV_GetSoundRecordFilePath(new StringBuilder("out.pcm", 260), 1));
+            Assert.Equal(0, PhoneRing.TV_GetSoundRecordFilePath(new StringBuilder("in.pcm", 260), 0));
 
             Assert.Equal(0, PhoneRing.TV_StartRecordFile(0, Path.Combine(dir, "no", "such.pcm"), 0, 0));
             Assert.NotEqual(0, PhoneRing.TV_GetLastError());
