@@ -238,7 +238,7 @@ namespace testm2
         /// <param name="ee">获取TI_PLAYBUFEND_MESSAGE详细信息</param>
         /// <returns>返回已捕获的事件编码</returns>
         [DllImport("TmA4DrvM.dll")]
-        public static extern int TV_GetEvent(short iChannel, ref testm2.PhoneRing.TEvent ee);
+        public static extern int TV_GetEvent(short iChannel, ref TEvent ee);
 
         /// <summary>
         /// 是否加密DLL和硬件的协议
