@@ -389,10 +389,10 @@ namespace testm2
         /// <param name="bOpenPlay">是否先摘机//仅对a3x</param>
         /// <param name="bReplay">是否实时重播</param>
         /// <param name="bSetVolume">是否设置初始的音量，如为false,则使用前面设置的音量.仅对a3x</param>
-        /// <param name="bTimeout">设置的超时时间，达到此时间后停止播放，0为无限长</param>
+        /// <param name="nTimeout">设置的超时时间，达到此时间后停止播放，0为无限长</param>
         /// <returns>失败返回0,其他我立即成功</returns>
         [DllImport("TmA4DrvM.dll")]
-        public static extern int TV_StartPlayFile(short iChannel, string FilePath, int lSeek, int lMaxNum, bool bOpenPlay, bool bReplay, bool bSetVolume, int bTimeout);
+        public static extern int TV_StartPlayFile(short iChannel, string FilePath, int lSeek, int lMaxNum, bool bOpenPlay, bool bReplay, bool bSetVolume, int nTimeout);
 
         /// <summary>
         /// 中止当前播放文件

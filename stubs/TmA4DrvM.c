@@ -504,7 +504,7 @@ int VS_GetSigFreq(char *ProcessBuf, int nBufLen)
 /* 6. Playing */
 
 int TV_StartPlayFile(short iChannel, const char *FilePath, int lSeek, int lMaxNum, int bOpenPlay,
-                     int bReplay, int bSetVolume, int bTimeout)
+                     int bReplay, int bSetVolume, int nTimeout)
 {
     Channel *p = channel(iChannel);
     char buf[4096];
