@@ -7,7 +7,7 @@ using Xunit;
 namespace testm2
 {
     /// <summary>
-    /// Each job of the binding, run against the driver's stand-in in stubs/. All tests share the one
+    /// Each part of the binding, run against the driver's stand-in in stubs/. All tests share the one
     /// card, so they stay in this one class, which runs them one at a time; each opens it afresh.
     /// </summary>
     public class PhoneRingTests : IDisposable
