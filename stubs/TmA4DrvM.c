@@ -205,7 +205,7 @@ static int set_switch(int *sw, short iChannel, int on, int all)
     return 1;
 }
 
-/* 1. Open and close */
+/* Open and close */
 
 int TV_Initialize(void)
 {
@@ -287,7 +287,7 @@ void TV_EnableSoftWare(int bEnable)
     software = bEnable;
 }
 
-/* 2. Events */
+/* Events */
 
 int TV_RegMsgWnd(short iChannel, void *hWnd, int bType)
 {
@@ -338,7 +338,7 @@ int TV_GetHighWORD(int uValue)
     return (int)(((uint32_t)uValue >> 16) & 0xFFFF);
 }
 
-/* 3. Line */
+/* Line */
 
 void TV_OffHookCtrl(short iChannel)
 {
@@ -389,7 +389,7 @@ int TV_IsTalkState(void)
     return 0;
 }
 
-/* 4. Dialling */
+/* Dialling */
 
 int TV_StartDialEx(short iChannel, const char *code, int st, int stl)
 {
@@ -455,7 +455,7 @@ void TV_SetBusyNum(int nBusyNum)
         card.busynum = nBusyNum;
 }
 
-/* 5. DTMF and signal settings */
+/* DTMF and signal settings */
 
 double TV_SetDTMFParam(int nFlow, int nSlow, double nValue, int nNum)
 {
@@ -501,7 +501,7 @@ int VS_GetSigFreq(char *ProcessBuf, int nBufLen)
     return 1;
 }
 
-/* 6. Playing */
+/* Playing */
 
 int TV_StartPlayFile(short iChannel, const char *FilePath, int lSeek, int lMaxNum, int bOpenPlay,
                      int bReplay, int bSetVolume, int nTimeout)
@@ -566,7 +566,7 @@ int TV_CloseDoPlay(short iChannel)
     return channel(iChannel) ? flip(&card.doplay[iChannel], 0) : 0;
 }
 
-/* 7. Recording */
+/* Recording */
 
 int TV_StartRecordFile(short iChannel, const char *fname, int seek, int num)
 {
@@ -622,7 +622,7 @@ void TV_SetSileLength(int nSileLength)
         card.silelength = nSileLength;
 }
 
-/* 8. Volume */
+/* Volume */
 
 void TV_SetVolume(int iLevel, int iType)
 {
@@ -648,7 +648,7 @@ int TV_GetVolume(int iType)
     return card.volume[iType];
 }
 
-/* 9. Extension phone and mic: there is no extension phone, so it is always on-hook (TRUE). */
+/* Extension phone and mic: there is no extension phone, so it is always on-hook (TRUE). */
 
 int TV_GetTelState(short iChannel)
 {
